@@ -1065,9 +1065,8 @@ public class ControlGame : MonoBehaviour
         for (int i = 0; i < BoxMatrix.GetLength(1); i++)
         {
             int j = 0;
-            // Finds the height of column i by scanning rows upward until a Space. The fixed bound
-            // of 10 assumes size is at most 10.
-            while (j != 10 && BoxMatrix[j, i] != BoxColor.Space) { j++; }
+            // Finds the height of column i by scanning rows upward until a Space or the top.
+            while (j != size && BoxMatrix[j, i] != BoxColor.Space) { j++; }
             j--;
             // Clears from the top of the column down to row 0.
             for (int k = j; k >= 0; k--)
@@ -1180,9 +1179,9 @@ public class ControlGame : MonoBehaviour
                     GameManager.SetCoin();
                     // Break: adds the non-Space, non-Stone cells of the 3x3 around the tapped cell
                     // to the group, then clears them as a normal break.
-                    for (int i = BreakField[0].x - 1; i <= BreakField[0].x + 1; i++)
+                    for (int i = System.Math.Max(BreakField[0].x - 1, 0); i <= System.Math.Min(BreakField[0].x + 1, size - 1); i++)
                     {
-                        for (int j = BreakField[0].y - 1; j <= BreakField[0].y + 1; j++)
+                        for (int j = System.Math.Max(BreakField[0].y - 1, 0); j <= System.Math.Min(BreakField[0].y + 1, size - 1); j++)
                         {
                            if (BoxMatrix[i,j] != BoxColor.Space && BoxMatrix[i,j] != BoxColor.Stone && CheckLocation(new Location(i,j)))
                             {
@@ -1221,8 +1220,8 @@ public class ControlGame : MonoBehaviour
                             BreakField.RemoveAt(1);
                         }
                     }
-                    UpdateMap();
                     BoxMatrix[BreakField[0].x, BreakField[0].y] = color;
+                    UpdateMap();
                     Display();
                 }
                 break;
@@ -1233,15 +1232,15 @@ public class ControlGame : MonoBehaviour
                     GameManager.SetCoin();
                     BoxColor color = BoxColor.Blue;
                     int countBox = 0;
-                    // Change9: same trial as Change1, but recolours the whole 3x3 around the
-                    // tapped cell. The best colour is then applied to all nine cells.
+                    // Change9: same trial as Change1, but recolours the boxes of the 3x3 around the
+                    // tapped cell, within the board. The best colour is then applied to them all.
                     for (int i = 0; i <= 4; i++)
                     {
                         BoxColor[,] temp = BoxMatrix;
                         BoxColor color_1 = (BoxColor)i;
-                        for (int k = BreakField[0].x - 1; k <= BreakField[0].x + 1; k ++)
+                        for (int k = System.Math.Max(BreakField[0].x - 1, 0); k <= System.Math.Min(BreakField[0].x + 1, size - 1); k ++)
                         {
-                            for (int j = BreakField[0].y - 1; j <= BreakField[0].y + 1; j ++)
+                            for (int j = System.Math.Max(BreakField[0].y - 1, 0); j <= System.Math.Min(BreakField[0].y + 1, size - 1); j ++)
                             {
                                 if (temp[k,j] != BoxColor.Space)
                                 {
@@ -1260,11 +1259,14 @@ public class ControlGame : MonoBehaviour
                             BreakField.RemoveAt(1);
                         }
                     }
-                    for (int k = BreakField[0].x - 1; k <= BreakField[0].x + 1; k++)
+                    for (int k = System.Math.Max(BreakField[0].x - 1, 0); k <= System.Math.Min(BreakField[0].x + 1, size - 1); k++)
                     {
-                        for (int j = BreakField[0].y - 1; j <= BreakField[0].y + 1; j++)
+                        for (int j = System.Math.Max(BreakField[0].y - 1, 0); j <= System.Math.Min(BreakField[0].y + 1, size - 1); j++)
                         {
-                            BoxMatrix[k, j] = color;
+                            if (BoxMatrix[k, j] != BoxColor.Space)
+                            {
+                                BoxMatrix[k, j] = color;
+                            }
                         }
                     }
                     UpdateMap();
