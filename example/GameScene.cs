@@ -227,6 +227,10 @@ public class GameScene
         {
             PrintPanel(canvas.transform.GetChild(i).gameObject, "", screen);
         }
+        if (ControlItem.instance.isUseItem)
+        {
+            screen.AppendLine("Item chosen: " + ControlItem.instance._item);
+        }
         if (ControlGame.instance.ingameMenu.activeSelf)
         {
             int size = ControlGame.instance.size;
