@@ -104,6 +104,12 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    protected static void SetLevel(int level)
+    {
+        CasualGameManager.instance.level = level;
+        CasualGameManager.instance.SetLevel();
+    }
+
     protected static void SetCoins(int coins)
     {
         GameManager.coin = coins;

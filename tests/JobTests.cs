@@ -102,8 +102,7 @@ public class JobTests : GameTest
     public void ClearingACasualBoardAtItsTargetPaysCoinsAndStartsTheNextLevel()
     {
         Start();
-        CasualGameManager.instance.level = 3;
-        CasualGameManager.instance.SetLevel();
+        SetLevel(3);
         CasualGameManager.instance.score = 4000;
         SetBoard(CasualGameManager.instance, "RRB");
         Assert.Contains("Level=3 Target=5100 Coins=0 Score=4000 ", scene.Do("casual"));
@@ -173,8 +172,7 @@ public class JobTests : GameTest
     public void ReplayStartsANewBoardFromScoreZeroAndCasualLevelOne()
     {
         Start();
-        CasualGameManager.instance.level = 3;
-        CasualGameManager.instance.SetLevel();
+        SetLevel(3);
         CasualGameManager.instance.score = 500;
         SetBoard(CasualGameManager.instance, "RRB");
         scene.Do("casual");
@@ -206,8 +204,7 @@ public class JobTests : GameTest
     {
         Start();
         SetCoins(25);
-        CasualGameManager.instance.level = 2;
-        CasualGameManager.instance.SetLevel();
+        SetLevel(2);
         SetBoard(CasualGameManager.instance, "RRBB", "GYPG");
         SetBoard(ClassicGameManager.instance, "RRBB", "GYPG");
         SetBoard(SurvivalGameManager.instance, "32BB", "RRPG");

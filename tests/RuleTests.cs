@@ -74,8 +74,7 @@ public class RuleTests : GameTest
     public void CasualBelowTargetCountsTheBonusShowsAnAdThenEndsAtLevelOne()
     {
         Start();
-        CasualGameManager.instance.level = 2;
-        CasualGameManager.instance.SetLevel();
+        SetLevel(2);
         CasualGameManager.instance.best = 2000;
         CasualGameManager.instance.SetBest();
         SetBoard(CasualGameManager.instance, "BGB", "RR");
