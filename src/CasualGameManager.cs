@@ -55,7 +55,7 @@ public class CasualGameManager : GameManager
                     map[i].Add(BoxColor.Space);
                 }
             }
-            coin = 0;
+            coin = GetCoin();
             level = 1;
             SetLevel();
             SetMap();

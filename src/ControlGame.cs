@@ -689,13 +689,14 @@ public class ControlGame : MonoBehaviour
         return true;
     }
     /// <summary>
-    /// Redraws the whole board from BoxMatrix: returns all boxes to the pool, then spawns a tile
-    /// and, for non-Space cells, a box.
+    /// Redraws the whole board from BoxMatrix: returns all boxes and tiles to their pools, then
+    /// spawns a tile and, for non-Space cells, a box.
     /// </summary>
     public void Display()
     {
         isPause = false;
         BoxPool.Pool.DespawnAll();
+        BackPool.Pool.DespawnAll();
         float scale = 10f / size;
         float FirstBoxPos = (fPos / 9f) * 10f / size * (size - 1);
         for (int i = 0; i < BoxMatrix.GetLength(0); i++)
@@ -945,7 +946,6 @@ public class ControlGame : MonoBehaviour
             UIIngame.instance.ChangeMode(2);
             SpawnAudio(gameOver);
             SetBest();
-            SpawnAudio(gameOver);
             score = 0;
             SetScore();
             // Marks the board as empty so it is regenerated next time; the UpdateMap below saves

@@ -23,7 +23,7 @@ public class GameManager : MonoBehaviour
     public int size;
     /// <summary>
     /// With no marker key, it writes defaults, including a size×size map of Space. The shared coin
-    /// total is also reset to 0. Otherwise everything is reloaded.
+    /// total is kept as saved. Otherwise everything is reloaded.
     /// </summary>
     public virtual void FirstTimePlay(string key)
     {
@@ -33,7 +33,7 @@ public class GameManager : MonoBehaviour
             PlayerPrefs.SetInt(key, 0);
             isLogin = 0;
             best = 0;
-            coin = 0;
+            coin = GetCoin();
             score = 0;
             // A fixed past moment is stored so GetTime always has valid parts to rebuild.
             time = new DateTime(2019, 1, 1, 0, 0, 0);

@@ -32,7 +32,7 @@ public class SurvivalGameManager : GameManager
 
     /// <summary>
     /// Unlike the base, the first-play branch starts an empty ListStone and does not reset the
-    /// saved time or isLogin. The shared coin total is reset to 0.
+    /// saved time or isLogin. The shared coin total is kept as saved.
     /// </summary>
     public override void FirstTimePlay(string key)
     {
@@ -55,7 +55,7 @@ public class SurvivalGameManager : GameManager
                     map[i].Add(BoxColor.Space);
                 }
             }
-            coin = 0;
+            coin = GetCoin();
             SetListStone();
             SetMap();
             SetBest();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -28,6 +29,11 @@ public class JobTests : GameTest
         ClassicGameManager.instance.SetBest();
         Assert.StartsWith("----\nStartMenu: LeaderBoard Casual", Start());
         Assert.Contains("Best=300 Classic", scene.Do("classic"));
+        // A save that holds coins but no mode's first-play key keeps the coins.
+        File.WriteAllText(PlayerPrefs.Path, "{\"Coin\":\"50\"}");
+        PlayerPrefs.Path = PlayerPrefs.Path;
+        Start();
+        Assert.Equal(50, GameManager.GetCoin());
     }
 
     [Fact]
@@ -182,6 +188,8 @@ public class JobTests : GameTest
         Assert.DoesNotContain("PauseMenu", screen);
         Assert.All(Rows(screen), row => Assert.Matches("^[BGPRY]{10}$", row));
         Assert.Equal(Rows(screen), Saved(CasualGameManager.instance));
+        Transform tiles = BackPool.Pool.transform;
+        Assert.Equal(100, Enumerable.Range(0, tiles.childCount).Count(i => tiles.GetChild(i).gameObject.activeSelf));
     }
 
     [Fact]
