@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Advertisements;
 public class UICasual : MonoBehaviour
 {
     public static UICasual instance;

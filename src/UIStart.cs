@@ -1,9 +1,6 @@
-using System.Security.Cryptography.X509Certificates;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-using UnityEngine.Advertisements;
 
 public class UIStart : MonoBehaviour
 {

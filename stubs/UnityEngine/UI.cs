@@ -34,23 +34,3 @@ namespace UnityEngine.EventSystems
         }
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    /// <summary>
-    /// Here only for the using line of UIStart; no script loads a scene.
-    /// </summary>
-    public static class SceneManager
-    {
-    }
-}
-
-namespace UnityEngine.Advertisements
-{
-    /// <summary>
-    /// Here only for the using lines of UIStart and UICasual; ads go through ManagerAds.
-    /// </summary>
-    public static class Advertisement
-    {
-    }
-}
