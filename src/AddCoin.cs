@@ -11,11 +11,9 @@ public class AddCoin : MonoBehaviour
     public AudioClip clickDailyReward;
     void Awake()
     {
-        // Random.Range with ints excludes the max, so vt is 7 to 13 and coin is 70 to 130 in steps
-        // of 10.
-        int vt = Random.Range(7,14);
-        coin = vt * 10;
-        GetComponentInChildren<Text>().text = (coin).ToString();
+        // Random.Range with ints excludes the max, so coin is 70 to 130 in steps of 10.
+        coin = Random.Range(7,14) * 10;
+        GetComponentInChildren<Text>().text = coin.ToString();
     }
 
     /// <summary>

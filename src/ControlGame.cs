@@ -415,7 +415,7 @@ public class ControlGame : MonoBehaviour
         gameMode = (GameMode)mode;
         ChangeMenu((int)Menu.Ingame);
         // The mode must be set before CreateMap, which branches on it.
-        switch ((GameMode)mode)
+        switch (gameMode)
         {
             case GameMode.Casual:
                 UIIngame.instance.ChangeMenu(0);
@@ -434,9 +434,9 @@ public class ControlGame : MonoBehaviour
         CreateMap();
         Display();
     }
-    public void ChangeMenu(int _menu)
+    public void ChangeMenu(int menu)
     {
-        switch((Menu)_menu)
+        switch((Menu)menu)
         {
             // Going back to the start menu returns every box and tile to its pool, so the board is
             // redrawn from scratch on the next Display.
@@ -1199,16 +1199,13 @@ public class ControlGame : MonoBehaviour
                     GameManager.SetCoin();
                     BoxColor color = BoxColor.Blue;
                     int countBox = 0;
-                    // temp refers to the same array as BoxMatrix, so each trial colour is written
-                    // onto the real board.
-                    BoxColor[,] temp = BoxMatrix;
                     // Tries colours 0 to 4 on the tapped cell and keeps the one that gives the
                     // largest group. Ties keep the earlier colour.
                     for (int i = 0; i <= 4; i ++)
                     {
                         BoxColor color_1 = (BoxColor)i;
-                        temp[BreakField[0].x, BreakField[0].y] = color_1;
-                        FindBox(temp);
+                        BoxMatrix[BreakField[0].x, BreakField[0].y] = color_1;
+                        FindBox(BoxMatrix);
                         if (countBox < BreakField.Count)
                         {
                             countBox = BreakField.Count;
@@ -1236,19 +1233,18 @@ public class ControlGame : MonoBehaviour
                     // tapped cell, within the board. The best colour is then applied to them all.
                     for (int i = 0; i <= 4; i++)
                     {
-                        BoxColor[,] temp = BoxMatrix;
                         BoxColor color_1 = (BoxColor)i;
                         for (int k = System.Math.Max(BreakField[0].x - 1, 0); k <= System.Math.Min(BreakField[0].x + 1, size - 1); k ++)
                         {
                             for (int j = System.Math.Max(BreakField[0].y - 1, 0); j <= System.Math.Min(BreakField[0].y + 1, size - 1); j ++)
                             {
-                                if (temp[k,j] != BoxColor.Space)
+                                if (BoxMatrix[k,j] != BoxColor.Space)
                                 {
-                                    temp[k,j] = color_1;
+                                    BoxMatrix[k,j] = color_1;
                                 }
                             }
                         }
-                        FindBox(temp);
+                        FindBox(BoxMatrix);
                         if (countBox < BreakField.Count)
                         {
                             countBox = BreakField.Count;

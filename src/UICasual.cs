@@ -110,7 +110,7 @@ public class UICasual : MonoBehaviour
     /// </summary>
     public IEnumerator DisplayScore()
     {
-        scoreText.text = (ControlGame.instance.score).ToString();
+        scoreText.text = ControlGame.instance.score.ToString();
         if (!isDisplay)
         {
             isDisplay = true;
@@ -121,17 +121,17 @@ public class UICasual : MonoBehaviour
 
     public void DisplayBest()
     {
-        bestText.text = (ControlGame.instance.best).ToString();
+        bestText.text = ControlGame.instance.best.ToString();
     }
 
     public void DisplayCoin()
     {
-        coinText.text = (GameManager.coin).ToString();
+        coinText.text = GameManager.coin.ToString();
     }
 
     public void DisplayTarget()
     {
-        targetText.text = (ControlGame.instance.target).ToString();
+        targetText.text = ControlGame.instance.target.ToString();
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public class UICasual : MonoBehaviour
     /// </summary>
     public void DisplayLevel()
     {
-        levelText.text = (CasualGameManager.instance.level).ToString();
+        levelText.text = CasualGameManager.instance.level.ToString();
     }
 
     public void Display()

@@ -25,14 +25,14 @@ public class UIClassicAndSurvival : MonoBehaviour
 
     public void DisplayBest()
     {
-        bestText.text = (ControlGame.instance.best).ToString();
+        bestText.text = ControlGame.instance.best.ToString();
     }
     /// <summary>
     /// isDisplay is set and cleared in the same call, so it is false whenever this ends.
     /// </summary>
     public IEnumerator DisplayScore()
     {
-        scoreText.text = (ControlGame.instance.score).ToString();
+        scoreText.text = ControlGame.instance.score.ToString();
         if (!isDisplay)
         {
             isDisplay = true;

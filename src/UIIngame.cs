@@ -106,8 +106,7 @@ public class UIIngame : MonoBehaviour
    /// </summary>
    public void ChangeMenu(int menu)
     {
-        IngameMenu _IngameMenu = (IngameMenu)menu;
-        switch(_IngameMenu)
+        switch((IngameMenu)menu)
         {
             case IngameMenu.Casual:
                 CasualMenu.SetActive(true);
@@ -120,10 +119,9 @@ public class UIIngame : MonoBehaviour
         }    
     }
 
-    public void ChangeMode(int _mode)
+    public void ChangeMode(int mode)
     {
-        IngameMode Mode = (IngameMode)_mode;
-        switch (Mode)
+        switch ((IngameMode)mode)
         {
             case IngameMode.Play:
                 lostMenu.SetActive(false);
