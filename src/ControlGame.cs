@@ -119,7 +119,7 @@ public class ControlGame : MonoBehaviour
     {
         isPause = false;
         canClick = true;
-        ChangeMenu(0);
+        ChangeMenu((int)Menu.Start);
         // Listeners are registered once, in Start. OnLost, OnBreak and OnUseItem are driven only
         // by posted events.
         this.RegisterListener(EventID.OnLost, (param) => OnLost());
@@ -145,7 +145,7 @@ public class ControlGame : MonoBehaviour
     /// </summary>
     public void Replay()
     {
-        UIIngame.instance.ChangeMode(0);
+        UIIngame.instance.ChangeMode((int)IngameMode.Play);
         score = 0;
         SetScore();
         switch (gameMode)
@@ -418,15 +418,15 @@ public class ControlGame : MonoBehaviour
         switch (gameMode)
         {
             case GameMode.Casual:
-                UIIngame.instance.ChangeMenu(0);
-                UIIngame.instance.ChangeMode(0);
+                UIIngame.instance.ChangeMenu((int)IngameMenu.Casual);
+                UIIngame.instance.ChangeMode((int)IngameMode.Play);
                 line.transform.position = new Vector3(0, -0.4f, 0);
                 bot = 0.4f;
                 break;
             case GameMode.Classic:
             case GameMode.Survival:
-                UIIngame.instance.ChangeMenu(1);
-                UIIngame.instance.ChangeMode(0);
+                UIIngame.instance.ChangeMenu((int)IngameMenu.ClassicAndSurvival);
+                UIIngame.instance.ChangeMode((int)IngameMode.Play);
                 line.transform.position = new Vector3(0, -0.1f, 0);
                 bot = 0.1f;
                 break;
@@ -865,7 +865,7 @@ public class ControlGame : MonoBehaviour
             case GameMode.Casual:
             case GameMode.Classic:
                 StartCoroutine(CountBonusScore());
-                UIIngame.instance.ChangeMode(1);
+                UIIngame.instance.ChangeMode((int)IngameMode.Lost);
                 if (gameMode == GameMode.Casual)
                 {
                     CasualGameManager.instance.map[0][0] = BoxColor.Space;
@@ -914,7 +914,7 @@ public class ControlGame : MonoBehaviour
                                 Transform box = BoxPool.Pool.transform.GetChild(k);
                                 if (box.GetComponent<MoveBox>().vt == new Location(i,j) && box.gameObject.activeInHierarchy)
                                 {
-                                    Transform stone = BoxPool.Pool.Spawn(Box[5]);
+                                    Transform stone = BoxPool.Pool.Spawn(Box[(int)BoxColor.Stone]);
                                     stone.position = new Vector3(FirstBoxPos + kc * scale * j, FirstBoxPos - bot + kc * scale * i, 0);
                                     stone.localScale = new Vector3(1.1f * scale, 1.1f * scale, 1);
                                     stone.GetComponent<MoveBox>().newVt = stone.GetComponent<MoveBox>().vt = box.GetComponent<MoveBox>().vt;
@@ -943,7 +943,7 @@ public class ControlGame : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (CheckLost())
         {
-            UIIngame.instance.ChangeMode(2);
+            UIIngame.instance.ChangeMode((int)IngameMode.GameOver);
             SpawnAudio(gameOver);
             SetBest();
             score = 0;
@@ -1123,7 +1123,7 @@ public class ControlGame : MonoBehaviour
                 //show ads
                 ManagerAds.Ins.ShowInterstitial(() =>
                 {
-                    UIIngame.instance.ChangeMode(2);
+                    UIIngame.instance.ChangeMode((int)IngameMode.GameOver);
                     SpawnAudio(gameOver);
                     SetBest();
                     score = 0;
@@ -1140,12 +1140,12 @@ public class ControlGame : MonoBehaviour
                 CasualGameManager.instance.SetLevel();
                 target = CountTarget();
                 CreateMap();
-                UIIngame.instance.ChangeMode(0);
+                UIIngame.instance.ChangeMode((int)IngameMode.Play);
             }
         }
         else
         {
-            UIIngame.instance.ChangeMode(2);
+            UIIngame.instance.ChangeMode((int)IngameMode.GameOver);
             SpawnAudio(gameOver);
             SetBest();
             score = 0;

@@ -37,7 +37,7 @@ public class UIIngame : MonoBehaviour
 
     void Start()
     {
-        ChangeMode(0);
+        ChangeMode((int)IngameMode.Play);
     }
 
     /// <summary>
