@@ -471,10 +471,10 @@ public class ControlGame : MonoBehaviour
             {
                 Location left = new Location(i - 1, j);
                 Location right = new Location(i + 1, j);
-                // Here x is the row and y the column, so "up" is the next column and "bot" the
+                // Here x is the row and y the column, so "up" is the next column and "down" the
                 // previous one.
                 Location up = new Location(i, j + 1);
-                Location bot = new Location(i, j - 1);
+                Location down = new Location(i, j - 1);
                 if (BoxMatrix[i, j] != BoxColor.Space && BoxMatrix[i,j] != BoxColor.Stone)
                 {
                     if (left.x > 0 && BoxMatrix[i, j] == BoxMatrix[left.x, left.y])
@@ -489,7 +489,7 @@ public class ControlGame : MonoBehaviour
                     {
                         return false;
                     }
-                    if (bot.y > 0 && BoxMatrix[i, j] == BoxMatrix[bot.x, bot.y])
+                    if (down.y > 0 && BoxMatrix[i, j] == BoxMatrix[down.x, down.y])
                     {
                         return false;
                     }
@@ -630,12 +630,12 @@ public class ControlGame : MonoBehaviour
         // Shared origin for the bottom-left cell, derived from fPos (tuned for 9 cells). For size
         // 9 this gives fPos·10/9·8/9 ≈ 0.99·fPos.
         float FirstBoxPos = (fPos / 9f) * 10f / size * (size - 1);
-        int temp = 0;
-        // temp ends at the first empty row from the bottom, or at size if the column is full. In
-        // that case nothing is spawned.
-        while (temp != size && BoxMatrix[temp,column] != BoxColor.Space) { temp++; }
+        int firstEmptyRow = 0;
+        // firstEmptyRow ends at the first empty row from the bottom, or at size if the column is
+        // full. In that case nothing is spawned.
+        while (firstEmptyRow != size && BoxMatrix[firstEmptyRow,column] != BoxColor.Space) { firstEmptyRow++; }
         List<Transform> boxLst = new List<Transform>();
-        for (int i = temp; i < size; i ++)
+        for (int i = firstEmptyRow; i < size; i ++)
         {
             int rand = Random.Range(0, 5);
             BoxMatrix[i, column] = (BoxColor)rand;
@@ -675,11 +675,11 @@ public class ControlGame : MonoBehaviour
         return true;
     }
     /// <summary>
-    /// True when the bottom cell of every column from vt rightward is Space.
+    /// True when the bottom cell of this column and of every column to its right is Space.
     /// </summary>
-    private bool CheckRightSpace(int vt)
+    private bool CheckRightSpace(int column)
     {
-        for (int i = vt; i < BoxMatrix.GetLength(0); i++)
+        for (int i = column; i < BoxMatrix.GetLength(0); i++)
         {
             if (BoxMatrix[0, i] != BoxColor.Space)
             {
@@ -780,25 +780,25 @@ public class ControlGame : MonoBehaviour
     /// </summary>
     public void FindBox(BoxColor[,] matrix)
     {
-        List<Location> tempList = new List<Location>();
+        List<Location> snapshot = new List<Location>();
         // The loop ends once a snapshot equals BreakField in order and count, i.e. the last pass
         // added no cell.
-        while (!CheckList(tempList, BreakField))
+        while (!CheckList(snapshot, BreakField))
         {
-            tempList.Clear();
+            snapshot.Clear();
             foreach (Location i in BreakField)
             {
-                tempList.Add(i);
+                snapshot.Add(i);
             }
             // Only the cells present at the start of the pass are expanded; the ones added now are
             // handled in the next pass.
-            int temp = BreakField.Count;
-            for (int j = 0; j < temp; j++)
+            int countAtPassStart = BreakField.Count;
+            for (int j = 0; j < countAtPassStart; j++)
             {
                 Location left = new Location(BreakField[j].x - 1, BreakField[j].y);
                 Location right = new Location(BreakField[j].x + 1, BreakField[j].y);
                 Location up = new Location(BreakField[j].x, BreakField[j].y + 1);
-                Location bot = new Location(BreakField[j].x, BreakField[j].y - 1);
+                Location down = new Location(BreakField[j].x, BreakField[j].y - 1);
                 if (BreakField[j].x != matrix.GetLength(0) - 1 && matrix[BreakField[j].x, BreakField[j].y] == matrix[right.x, right.y] && CheckLocation(right))
                 {
                     BreakField.Add(right);
@@ -807,9 +807,9 @@ public class ControlGame : MonoBehaviour
                 {
                     BreakField.Add(left);
                 }
-                if (BreakField[j].y != 0 && matrix[BreakField[j].x, BreakField[j].y] == matrix[bot.x, bot.y] && CheckLocation(bot))
+                if (BreakField[j].y != 0 && matrix[BreakField[j].x, BreakField[j].y] == matrix[down.x, down.y] && CheckLocation(down))
                 {
-                    BreakField.Add(bot);
+                    BreakField.Add(down);
                 }
                 if (BreakField[j].y != matrix.GetLength(1) - 1 && matrix[BreakField[j].x, BreakField[j].y] == matrix[up.x, up.y] && CheckLocation(up))
                 {
@@ -956,9 +956,9 @@ public class ControlGame : MonoBehaviour
     }
     public void SpawnAudio(AudioClip clip)
     {
-        Transform soundpool = SoundPool.soundPool.Spawn(Audio);
-        soundpool.GetComponent<AudioSource>().clip = clip;
-        soundpool.GetComponent<AudioSource>().Play();
+        Transform sound = SoundPool.soundPool.Spawn(Audio);
+        sound.GetComponent<AudioSource>().clip = clip;
+        sound.GetComponent<AudioSource>().Play();
     }
     private bool CheckGameOver()
     {
@@ -1157,12 +1157,12 @@ public class ControlGame : MonoBehaviour
     /// </summary>
     int CountCoin()
     {
-        int temp = 1;
+        int coin = 1;
         for (int i = 1; i < CasualGameManager.instance.GetLevel(); i ++)
         {
-            temp = temp * 2 + 1;
+            coin = coin * 2 + 1;
         }
-        return temp;
+        return coin;
     }
     /// <summary>
     /// Uses the selected item on the cell in BreakField[0]. Coins are taken only when enough are
@@ -1203,13 +1203,13 @@ public class ControlGame : MonoBehaviour
                     // largest group. Ties keep the earlier colour.
                     for (int i = 0; i <= 4; i ++)
                     {
-                        BoxColor color_1 = (BoxColor)i;
-                        BoxMatrix[BreakField[0].x, BreakField[0].y] = color_1;
+                        BoxColor trialColor = (BoxColor)i;
+                        BoxMatrix[BreakField[0].x, BreakField[0].y] = trialColor;
                         FindBox(BoxMatrix);
                         if (countBox < BreakField.Count)
                         {
                             countBox = BreakField.Count;
-                            color = color_1;
+                            color = trialColor;
                         }
                         // Trims back to just the tapped cell before the next trial.
                         while(BreakField.Count != 1)
@@ -1233,14 +1233,14 @@ public class ControlGame : MonoBehaviour
                     // tapped cell, within the board. The best colour is then applied to them all.
                     for (int i = 0; i <= 4; i++)
                     {
-                        BoxColor color_1 = (BoxColor)i;
+                        BoxColor trialColor = (BoxColor)i;
                         for (int k = System.Math.Max(BreakField[0].x - 1, 0); k <= System.Math.Min(BreakField[0].x + 1, size - 1); k ++)
                         {
                             for (int j = System.Math.Max(BreakField[0].y - 1, 0); j <= System.Math.Min(BreakField[0].y + 1, size - 1); j ++)
                             {
                                 if (BoxMatrix[k,j] != BoxColor.Space)
                                 {
-                                    BoxMatrix[k,j] = color_1;
+                                    BoxMatrix[k,j] = trialColor;
                                 }
                             }
                         }
@@ -1248,7 +1248,7 @@ public class ControlGame : MonoBehaviour
                         if (countBox < BreakField.Count)
                         {
                             countBox = BreakField.Count;
-                            color = color_1;
+                            color = trialColor;
                         }
                         while (BreakField.Count != 1)
                         {

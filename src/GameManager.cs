@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour
     public static DateTime time;
     protected const string timeKey = "Time";
     protected const string bestKey = "Best";
-    protected const string loginLKey = "Login";
+    protected const string loginKey = "Login";
     protected string mapKey;
     protected const string coinKey = "Coin";
     protected const string scoreKey = "Score";
@@ -68,12 +68,12 @@ public class GameManager : MonoBehaviour
     public static void Login()
     {
         isLogin = 1;
-        PlayerPrefs.SetInt(loginLKey, isLogin);
+        PlayerPrefs.SetInt(loginKey, isLogin);
     }    
 
     public static int CheckLogin()
     {
-        return PlayerPrefs.GetInt(loginLKey);
+        return PlayerPrefs.GetInt(loginKey);
     }
    
     /// <summary>
