@@ -1110,8 +1110,8 @@ public class ControlGame : MonoBehaviour
         }
         SpawnAudio(breaker);
         yield return new WaitForSeconds(0.7f);
-        // Whatever bonus is left is added, and can be negative if the last box overshoots. With 11
-        // boxes left it ends at 2000 - 2420 = -420.
+        // Whatever bonus is left is added. It never drops below 0: the first 10 boxes use it up
+        // exactly, and the ones after them are cleared for nothing.
         score += bonusScore;
         SetScore();
         if (gameMode == GameMode.Casual)

@@ -133,7 +133,8 @@ public class UIIngame : MonoBehaviour
                 lostMenu.SetActive(true);
                 gameOverMenu.SetActive(false);
                 break;
-            // Texts are filled before the menu is shown, so it never appears with old values.
+            // Texts are filled before the menu is shown. Callers run ControlGame.SetBest after
+            // this, so on a new best the best text still shows the previous best.
             case IngameMode.GameOver:
                 gameMode.text = ControlGame.instance.gameMode.ToString();
                 GameOverScoreText.text = ControlGame.instance.score.ToString();
