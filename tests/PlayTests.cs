@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test for each job of ../shared/JOBS.md, in its order.
+/// One test for each thing a player does, played through the start's commands.
 /// </summary>
-public class JobTests : GameTest
+public class PlayTests : GameTest
 {
     [Fact]
     public void StartWritesEachModesDefaultSaveAndLaterRunsLoadIt()
