@@ -60,8 +60,8 @@ public class GameScene
             game.Box[i] = Make(((BoxColor)i).ToString(), prefabs);
             game.Box[i].AddComponent<MoveBox>();
         }
-        game.Box[5].AddComponent<ControlStoneBox>();
-        AddText("Value", game.Box[5]);
+        game.Box[(int)BoxColor.Stone].AddComponent<ControlStoneBox>();
+        AddText("Value", game.Box[(int)BoxColor.Stone]);
         game.back0 = Make("Back0", prefabs);
         game.back1 = Make("Back1", prefabs);
         game.scoreObject = Make("ScoreObject", prefabs);
@@ -81,9 +81,9 @@ public class GameScene
         UIStart start = game.startMenu.AddComponent<UIStart>();
         start.isUseCoin = true;
         start.leaderBoard = AddButton("leaderboard", "LeaderBoard", game.startMenu, start.ShowLeaderBoard);
-        AddButton("casual", "Casual", game.startMenu, () => game.ChangeGameMode(0));
-        AddButton("classic", "Classic", game.startMenu, () => game.ChangeGameMode(1));
-        AddButton("survival", "Survival", game.startMenu, () => game.ChangeGameMode(2));
+        AddButton("casual", "Casual", game.startMenu, () => game.ChangeGameMode((int)GameMode.Casual));
+        AddButton("classic", "Classic", game.startMenu, () => game.ChangeGameMode((int)GameMode.Classic));
+        AddButton("survival", "Survival", game.startMenu, () => game.ChangeGameMode((int)GameMode.Survival));
         GameObject gift = Make("DailyReward", game.startMenu);
         GameObject content = Make("Content", gift);
         for (int i = 0; i < 3; i++)
@@ -133,7 +133,7 @@ public class GameScene
 
         GameObject pauseMenu = casual.pauseMenu = Make("PauseMenu", game.ingameMenu);
         Action replay = () => { pauseMenu.SetActive(false); game.Replay(); };
-        Action home = () => { pauseMenu.SetActive(false); game.ChangeMenu(0); };
+        Action home = () => { pauseMenu.SetActive(false); game.ChangeMenu((int)Menu.Start); };
         AddButton("pause", "Pause", game.ingameMenu, () => { game.Pause(); pauseMenu.SetActive(true); });
         AddButton("continue", "Continue", pauseMenu, () => { game.Continue(); pauseMenu.SetActive(false); });
         AddButton("replay", "Replay", pauseMenu, replay);
